@@ -2,7 +2,6 @@ using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.Text;
-using VNPT.DNI.TML.WSDevKit;
 using VNPTSMAClient.SMAAPI;
 
 namespace SecrectCore

@@ -1,7 +1,6 @@
 using System;
 using System.Security.Cryptography;
 using System.Text;
-using VNPT.DNI.TML.WSDevKit;
 
 namespace SecrectCore
 {
@@ -25,13 +24,13 @@ namespace SecrectCore
         public static string createVerifyCode(string privateKey, string verifyTime)
         {
             string buildString1 = verifyTime + privateKey + verifyTime;
-            string digestString1 = EncryptUtils.getCustomHash(buildString1);
+            string digestString1 = StringCrypto.GetHashString(buildString1);
 
             if (digestString1.Length > 3)
                 digestString1 = digestString1.Substring(digestString1.Length - 3);
 
             string buildString2 = privateKey + verifyTime + verifyTime;
-            string digestString2 = EncryptUtils.getCustomHash(buildString2);
+            string digestString2 = StringCrypto.GetHashString(buildString2);
 
             if (digestString2.Length > 3)
                 digestString2 = digestString2.Substring(digestString2.Length - 3);

@@ -1,7 +1,6 @@
 using System;
 using System.Security.Cryptography;
 using System.Text;
-using VNPT.DNI.TML.WSDevKit;
 
 namespace SecrectCore
 {
@@ -131,7 +130,7 @@ namespace SecrectCore
         {
             try
             {
-                return new TokenV2(EncryptUtils.Decrypt(encryptedToken, key + DateTime.Now.ToString("yyyyMMdd")));
+                return new TokenV2(SimpleAuthenticator.Decrypt(encryptedToken, key + DateTime.Now.ToString("yyyyMMdd")));
             }
             catch (Exception)
             {
@@ -141,7 +140,7 @@ namespace SecrectCore
 
         public string sign(string key)
         {
-            String hashValue = EncryptUtils.Encrypt(content, key).Substring(0, 70);
+            String hashValue = SimpleAuthenticator.Encrypt(content, key).Substring(0, 70);
             setHash(hashValue);
 
             return hashValue;
@@ -149,7 +148,7 @@ namespace SecrectCore
 
         public string export(string exportKey)
         {
-            string encryptedTokenStr = EncryptUtils.Encrypt(content, exportKey + DateTime.Now.ToString("yyyyMMdd"));
+            string encryptedTokenStr = SimpleAuthenticator.Encrypt(content, exportKey + DateTime.Now.ToString("yyyyMMdd"));
 
             return encryptedTokenStr;
         }
