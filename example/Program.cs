@@ -8,7 +8,7 @@ bool parsed = ArgParser.forRequestPostText("{\"user\":\"alice\",\"device\":\"pho
     .mustHaveArgs(new[] { "user", "device" }).onAPIModule("Example").onAPIMethod("login").parse(ref values);
 Console.WriteLine("parsed: " + parsed + ", user=" + values["user"] + ", device=" + values["device"]);
 
-string time = DateTime.Now.ToString("yyyyMMddhh");
+string time = DateTime.Now.ToString("yyyyMMddHH");
 string code = SimpleAuthenticator.createVerifyCode("private-key", time);
 Console.WriteLine("code: " + code + ", verify: " + SimpleAuthenticator.verify("private-key", time, code));
 

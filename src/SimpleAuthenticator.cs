@@ -8,7 +8,7 @@ namespace SecrectCore
     {
         private static string TimeStr
         {
-            get { return DateTime.Now.ToString("yyyyMMddhh"); }
+            get { return DateTime.Now.ToString("yyyyMMddHH"); }
         }
 
         public static bool verify(string privateKey, string userToken)

@@ -19,10 +19,12 @@ public class CryptoTests
     [Fact]
     public void verifiesAgainstCurrentTime()
     {
-        string now = DateTime.Now.ToString("yyyyMMddhh");
-        bool ok = SimpleAuthenticator.verify("key", SimpleAuthenticator.createVerifyCode("key", now));
+        DateTime now = DateTime.Now;
+        string halfDayAway = now.ToString("yyyyMMdd") + ((now.Hour + 12) % 24).ToString("00");
+        bool ok = SimpleAuthenticator.verify("key", SimpleAuthenticator.createVerifyCode("key", now.ToString("yyyyMMddHH")));
+        bool reused = SimpleAuthenticator.verify("key", SimpleAuthenticator.createVerifyCode("key", halfDayAway));
 
-        Assert.True(ok || now != DateTime.Now.ToString("yyyyMMddhh"));
+        Assert.True((ok && !reused) || now.Hour != DateTime.Now.Hour);
     }
 
     [Fact]
