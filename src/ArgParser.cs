@@ -110,7 +110,6 @@ namespace SecrectCore
 		/// <returns>if it was processed correctly.</returns>
 		public bool parse(ref Dictionary<string, string> args)
 		{
-			string retStr = "";
 			string jsonInput = "";
 
 			try
@@ -172,7 +171,6 @@ namespace SecrectCore
 		/// <returns>if it was processed correctly</returns>
 		public bool parse(ref Dictionary<string, object> args)
 		{
-			string retStr = "";
 			string jsonInput = "";
 
 			try
@@ -229,9 +227,6 @@ namespace SecrectCore
 
 		public static string decodeBase64(string inputBase64)
 		{
-			byte[] bytes;
-			string convertedString;
-
 			try
 			{
 				if (inputBase64.StartsWith("\""))
@@ -241,10 +236,9 @@ namespace SecrectCore
 
 				inputBase64 = inputBase64.Replace("@@", "\n");
 
-				bytes = Convert.FromBase64String(inputBase64);
-				convertedString = Encoding.UTF8.GetString(bytes);
+				byte[] bytes = Convert.FromBase64String(inputBase64);
 
-				return convertedString;
+				return Encoding.UTF8.GetString(bytes);
 			}
 			catch (Exception)
 			{

@@ -148,9 +148,7 @@ namespace SecrectCore
 
         public string export(string exportKey)
         {
-            string encryptedTokenStr = SimpleAuthenticator.Encrypt(content, exportKey + DateTime.Now.ToString("yyyyMMdd"));
-
-            return encryptedTokenStr;
+            return SimpleAuthenticator.Encrypt(content, exportKey + DateTime.Now.ToString("yyyyMMdd"));
         }
 
         /// <summary>
@@ -202,9 +200,7 @@ namespace SecrectCore
 
             if (countV == 0 && value[0] == '.') return "";
 
-            string returnStr = value.Substring(0, countV + 1);
-
-            return returnStr;
+            return value.Substring(0, countV + 1);
         }
 
         private string extend(string text, int length)
