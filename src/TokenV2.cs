@@ -71,14 +71,14 @@ namespace SecrectCore
             this.setPart(0, 10, appcode);
         }
 
-        public void setUserID(string appcode)
+        public void setUserID(string userID)
         {
-            this.setPart(10, 20, appcode);
+            this.setPart(10, 20, userID);
         }
 
-        public void setYYYYMMDD(string appcode)
+        public void setYYYYMMDD(string yyyymmdd)
         {
-            this.setPart(30, 10, appcode);
+            this.setPart(30, 10, yyyymmdd);
         }
 
         public void setMagicString(string value)
@@ -189,18 +189,18 @@ namespace SecrectCore
         {
             string value = content.Substring(startIndex, length);
 
-            int countV = value.Length - 1;
+            int lastIndex = value.Length - 1;
 
-            while (countV > 0)
+            while (lastIndex > 0)
             {
-                if (value[countV] == '.')
-                    --countV;
+                if (value[lastIndex] == '.')
+                    --lastIndex;
                 else break;
             }
 
-            if (countV == 0 && value[0] == '.') return "";
+            if (lastIndex == 0 && value[0] == '.') return "";
 
-            return value.Substring(0, countV + 1);
+            return value.Substring(0, lastIndex + 1);
         }
 
         private string extend(string text, int length)
