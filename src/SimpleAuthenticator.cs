@@ -54,11 +54,11 @@ namespace SecrectCore
             rijndaelCipher.Mode = CipherMode.CBC;
             rijndaelCipher.Padding = PaddingMode.PKCS7;
 
-            rijndaelCipher.KeySize = 0x80;
-            rijndaelCipher.BlockSize = 0x80;
+            rijndaelCipher.KeySize = 128;
+            rijndaelCipher.BlockSize = 128;
             byte[] encryptedData = Convert.FromBase64String(textToDecrypt);
             byte[] pwdBytes = Encoding.UTF8.GetBytes(key);
-            byte[] keyBytes = new byte[0x10];
+            byte[] keyBytes = new byte[16];
             int len = pwdBytes.Length;
             if (len > keyBytes.Length)
             {
@@ -82,10 +82,10 @@ namespace SecrectCore
             rijndaelCipher.Mode = CipherMode.CBC;
             rijndaelCipher.Padding = PaddingMode.PKCS7;
 
-            rijndaelCipher.KeySize = 0x80;
-            rijndaelCipher.BlockSize = 0x80;
+            rijndaelCipher.KeySize = 128;
+            rijndaelCipher.BlockSize = 128;
             byte[] pwdBytes = Encoding.UTF8.GetBytes(key);
-            byte[] keyBytes = new byte[0x10];
+            byte[] keyBytes = new byte[16];
             int len = pwdBytes.Length;
             if (len > keyBytes.Length)
             {
